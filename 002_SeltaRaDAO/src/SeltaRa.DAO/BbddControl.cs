@@ -1,0 +1,83 @@
+using SeltaRa.Negocio;
+using Npgsql;
+using System;
+using System.Collections.Generic; //List
+using System.Data; // DataSet , DataTable, etc.
+using System.Globalization;
+
+namespace SeltaRa.DAO
+{ 
+
+    public class BbddControl : IDisposable
+    {
+        private NpgsqlConnection connection;
+
+        #region Atributos
+
+        private string server = "";
+        private string port = "";
+        private string bbdd = "";
+        private string user = "";
+        private string password = "";
+        #endregion
+
+        #region Constructores
+        public BbddControl(string server,string port,string bbdd, string user,string password)
+        {
+            this.server = server;
+            this.port= port;
+            this.bbdd = bbdd;
+            this.user = user;
+            this.password = password;
+            Elemento e = new Elemento();
+            e.ToString();
+
+        }
+        #endregion
+
+        #region Propietades
+
+        /// <summary>
+        /// Creación de la cadena de conexión
+        /// Creación de la conexión propiamente dicha
+        /// </summary>
+        public NpgsqlConnection Connection
+        {
+            get
+            {
+                try
+                {
+                    string cadena = string.Format(CultureInfo.InvariantCulture, 
+                                                  "Server={0};Port={1};User Id={2};Password={3};Database={4};", server, port, user,password,bbdd);
+                    connection = new NpgsqlConnection(cadena);
+                }
+                catch (Npgsql.NpgsqlException)
+                {
+                    connection = null;
+                }
+                return connection;
+            }
+        }
+        #endregion
+
+        #region Desctructores
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+
+        protected virtual void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                if (connection != null)
+                {
+                    connection.Dispose();
+                }
+
+            }
+        }
+        #endregion
+    }
+}
