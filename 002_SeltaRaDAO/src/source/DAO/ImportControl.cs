@@ -167,7 +167,7 @@ namespace SeltaRa.DAO
                             {
                                 // Nos aseguramos que existe el elemento en la tabla y lo actualizamos
                                 string file = valor;
-                                FileStream fs = new FileStream(path + "\\" + file, FileMode.Open, FileAccess.Read);
+                                FileStream fs = new FileStream(Path.Combine(path, file), FileMode.Open, FileAccess.Read);
 
                                 BinaryReader r = new BinaryReader(new BufferedStream(fs));
                                 byte[] binario = r.ReadBytes((int)fs.Length);
@@ -213,6 +213,7 @@ namespace SeltaRa.DAO
                                 else
                                 {
                                     // Inserto el documento en la BBDD.
+                                    reader.Dispose();
                                     InsertAttachedFile(cliente, town, valor, fs, binario, file, layerId, idLocalGis, shareFolder);
                                     result = result + "    " + Resources.ResourceManager.GetString("inserted", Thread.CurrentThread.CurrentCulture) + valor;
                                     result += Environment.NewLine;
@@ -257,7 +258,7 @@ namespace SeltaRa.DAO
             NpgsqlParameter pthumb = new NpgsqlParameter(":thumb", NpgsqlDbType.Bytea);
             NpgsqlParameter idt = new NpgsqlParameter(":idt", NpgsqlDbType.Char);
 
-            pid.Value = GetTownCode(town);
+            pid.Value = System.Convert.ToDecimal(GetTownCode(town), CultureInfo.InvariantCulture);
             pnom.Value = imgEsq;
             pfa.Value = DateTime.Now;
             ptip.Value = -1;
@@ -271,7 +272,7 @@ namespace SeltaRa.DAO
             else
             {
                 idt.Value = 'D';
-                pthumb.Value = null;
+                pthumb.Value = DBNull.Value;
             }
 
             comm.Parameters.Add(pid);
@@ -285,11 +286,11 @@ namespace SeltaRa.DAO
 
             comm.Dispose();
 
-            NpgsqlCommand command2 = new NpgsqlCommand("SELECT MAX (id_documento) FROM documento", con);
+            NpgsqlCommand command2 = new NpgsqlCommand("SELECT currval('seq_documento')", con);
             NpgsqlDataReader reader = command2.ExecuteReader();
 
             reader.Read();
-            int max = System.Convert.ToInt32((reader[0] is DBNull ? 0 : reader[0]), CultureInfo.CurrentCulture) + 1;
+            int max = System.Convert.ToInt32(reader[0], CultureInfo.CurrentCulture);
 
             command2.Dispose();
             reader.Dispose();
@@ -298,16 +299,16 @@ namespace SeltaRa.DAO
             comm.Dispose();
             DateTime day = DateTime.Today;
             string destFolder = string.Empty;
-            if (!Directory.Exists(shareFolder + "\\" + string.Format(CultureInfo.InvariantCulture, "{0:yyyyMM}", day)))
+            if (!Directory.Exists(Path.Combine(shareFolder, string.Format(CultureInfo.InvariantCulture, "{0:yyyyMM}", day))))
             {
                 destFolder = string.Empty;
-                FileInfo f = new FileInfo(shareFolder + "\\" + string.Format(CultureInfo.InvariantCulture, "{0:yyyyMM}", day));
+                FileInfo f = new FileInfo(Path.Combine(shareFolder, string.Format(CultureInfo.InvariantCulture, "{0:yyyyMM}", day)));
                 string d = f.DirectoryName;
                 destFolder = System.IO.Path.Combine(d, string.Format(CultureInfo.InvariantCulture, "{0:yyyyMM}", day));
                 Directory.CreateDirectory(destFolder);
             }
 
-            string destFile = shareFolder + "\\" + string.Format(CultureInfo.InvariantCulture, "{0:yyyyMM}", day) + "\\" + max;
+            string destFile = Path.Combine(shareFolder, string.Format(CultureInfo.InvariantCulture, "{0:yyyyMM}", day), max.ToString(CultureInfo.InvariantCulture));
 
             if (!ByteArrayToFile(destFile, binario))
             {
@@ -355,7 +356,7 @@ namespace SeltaRa.DAO
             }
             else
             {
-                pthumb.Value = null;
+                pthumb.Value = DBNull.Value;
                 ptype.Value = 'D';
             }
 
@@ -377,7 +378,7 @@ namespace SeltaRa.DAO
             reader.Read();
             DateTime day = (DateTime)reader[0];
 
-            string destFile = shareFolder + "\\" + string.Format(CultureInfo.InvariantCulture, "{0:yyyyMM}", day) + "\\" + idDoc;
+            string destFile = Path.Combine(shareFolder, string.Format(CultureInfo.InvariantCulture, "{0:yyyyMM}", day), idDoc.ToString(CultureInfo.InvariantCulture));
 
             if (!ByteArrayToFile(destFile, binario))
             {
@@ -709,7 +710,7 @@ namespace SeltaRa.DAO
             string srid = (srs ?? string.Empty).Replace("'", "''");
 
             // Dependiendo del tipo de la geometría construimos la cadena apropiada          
-            if (elem.TypeGeometry == TiposGeometria.Point)
+            if (elem.TypeGeometry == TiposGeometria.Punto)
             {
                 values = "st_transform(st_geomfromewkt('SRID=" + srid + ";MULTIPOINT(";
 
@@ -723,7 +724,7 @@ namespace SeltaRa.DAO
 
                 values = values + ")'),4230)";
             }
-            else if (elem.TypeGeometry == TiposGeometria.LineString)
+            else if (elem.TypeGeometry == TiposGeometria.Linea)
             {
                 values = "st_transform(st_geomfromewkt('SRID=" + srid + ";MULTILINESTRING((";
 
@@ -743,7 +744,7 @@ namespace SeltaRa.DAO
 
                 values = values + "))'),4230)";
             }
-            else if (elem.TypeGeometry == TiposGeometria.Polygon)
+            else if (elem.TypeGeometry == TiposGeometria.Area)
             {
                 Collection<Ring> rings = elem.Interiors;
 

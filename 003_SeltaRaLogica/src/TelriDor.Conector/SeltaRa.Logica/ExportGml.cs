@@ -286,7 +286,7 @@ namespace SeltaRa.Logica
                     {
                         this.LaunchEvent(i, nameList.Count - 1, null, "Exportando adjunto " + nameList[i]);
                         byte[] file = (byte[])fileList[i];
-                        FileStream fileStream = new FileStream(dirAdjuntos + "\\" + nameList[i], FileMode.Create, FileAccess.Write);
+                        FileStream fileStream = new FileStream(Path.Combine(dirAdjuntos, (string)nameList[i]), FileMode.Create, FileAccess.Write);
                         BinaryWriter mgrWriter = new BinaryWriter(new BufferedStream(fileStream));
                         mgrWriter.Write(file);
                         mgrWriter.Flush();
@@ -332,7 +332,7 @@ namespace SeltaRa.Logica
 
             // Coordenadas
             string geometry = (string)attributes["GEOMETRY"];
-            if (elem.TypeGeometry == TiposGeometria.PUNTO)
+            if (elem.TypeGeometry == TiposGeometria.Punto)
             {
                 // Coger el Srid
                 int index = geometry.IndexOf("MULTIPOINT", StringComparison.CurrentCulture);
@@ -369,7 +369,7 @@ namespace SeltaRa.Logica
                     }
                 }
             }
-            else if (elem.TypeGeometry == TiposGeometria.LINEA)
+            else if (elem.TypeGeometry == TiposGeometria.Linea)
             {
                 // Coger el Srid
                 int index = geometry.IndexOf("MULTILINESTRING", StringComparison.CurrentCulture);
@@ -410,7 +410,7 @@ namespace SeltaRa.Logica
                     }
                 }
             }
-            else if (elem.TypeGeometry == TiposGeometria.AREA)
+            else if (elem.TypeGeometry == TiposGeometria.Area)
             {
                 int index = geometry.IndexOf("MULTIPOLYGON", StringComparison.CurrentCulture);
                 if (index > -1)

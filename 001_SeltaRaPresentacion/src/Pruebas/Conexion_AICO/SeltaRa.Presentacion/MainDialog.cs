@@ -875,7 +875,7 @@ namespace SeltaRa.Presentacion {
 		///Evento del botón <code>Probar</code>
 		///<summary>
 		private void testButton_Click(object sender, EventArgs e){
-			Test test = new Test(serverTextBox.Text, portTextBox.Text, bbddTextBox.Text, userTextBox.Text, passwordTextBox.Text);
+			SeltaRa.DAO.TestControl test = new SeltaRa.DAO.TestControl(serverTextBox.Text, portTextBox.Text, bbddTextBox.Text, userTextBox.Text, passwordTextBox.Text);
 			if (test.TestParams()){
 				MessageBox.Show(Resources.ResourceManager.GetString("conectionOk", Thread.CurrentThread.CurrentCulture), Resources.ResourceManager.GetString("warn", Thread.CurrentThread.CurrentCulture), MessageBoxButtons.OK, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1, 0);
 				if (confApplication != null){

@@ -5,7 +5,9 @@ namespace SeltaRa.Negocio
         String,
         Integer,
         Double,
-        Combo
+        Combo,
+        Global,
+        Boolean
     }
 
     public enum TiposGeometria
