@@ -107,15 +107,15 @@ namespace SeltaRa.Logica
                     {
                         this.importControl.Insert(element, municipio, gml.Srid);
                         id = this.importControl.ExistsElement(element);
-                        message = "Insertado ";
+                        message = Environment.NewLine + "Insertado ";
                     }
                     else
                     {
                         this.importControl.Update(element, municipio, gml.Srid);
-                        message = "Actualizado ";
+                        message = Environment.NewLine + "Actualizado ";
                     }
 
-                    message += element.NameTable + " " + ((ArrayList)element.Attributes[element.KeyTable])[0] + Environment.NewLine;
+                    message += element.NameTable + " " + ((ArrayList)element.Attributes[element.KeyTable])[0];
                     if (attachmentsFolder.Length > 0)
                     {
                         ArrayList campos = new ArrayList();
@@ -127,7 +127,11 @@ namespace SeltaRa.Logica
                             }
                         }
 
-                        message += this.importControl.InsertAttachedFiles(element, municipio, attachmentsFolder, campos, confApplication.SharedFolder, id);
+                        string adjuntos = this.importControl.InsertAttachedFiles(element, municipio, attachmentsFolder, campos, confApplication.SharedFolder, id);
+                        if (adjuntos.Length > 0)
+                        {
+                            message += Environment.NewLine + adjuntos.TrimEnd();
+                        }
                     }
                 }
                 catch (ExcepcionDao e)

@@ -31,7 +31,7 @@ namespace SeltaRa.Logica
         {
             if (abierto)
             {
-                File.AppendAllText(Path, DateTime.Now.ToString("s") + " " + message + Environment.NewLine);
+                File.AppendAllText(Path, DateTime.Now.ToString("s") + " " + message.Trim() + Environment.NewLine);
             }
         }
     }
