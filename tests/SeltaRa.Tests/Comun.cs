@@ -64,12 +64,11 @@ namespace SeltaRa.Tests
         }
 
         /// <summary>Importa el GML de prueba en Bilbao, con sus adjuntos.</summary>
-        public ImportGml Importar(string gml)
+        public void Importar(string gml)
         {
             var import = new ImportGml(gml, Conf, Xsd);
             import.ReadGml();
             import.ProcessGml("Bilbao(48020)", Adjuntos);
-            return import;
         }
 
         /// <summary>

@@ -80,8 +80,7 @@ namespace SeltaRa.DAO
         {
             try
             {
-                ArrayList filas = Leer("INSERT INTO " + QuoteIdentifier(tName) + " (id, \"GEOMETRY\") " + sql + " RETURNING id AS v", null);
-                return System.Convert.ToString(Columna(filas)[0], CultureInfo.InvariantCulture);
+                return (string)Columna(Leer("INSERT INTO " + QuoteIdentifier(tName) + " (id, \"GEOMETRY\") " + sql + " RETURNING id AS v", null))[0];
             }
             catch (ExcepcionDao e)
             {
