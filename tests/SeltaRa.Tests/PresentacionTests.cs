@@ -85,6 +85,20 @@ namespace SeltaRa.Tests
         }
 
         [Fact]
+        public void ArrancaEnEuskeraSiLaConfiguracionLoDice()
+        {
+            var conf = File.ReadAllText(ConfXml);
+            File.WriteAllText(ConfXml, conf.Replace("<language>es</language>", "<language>eu</language>"));
+            dialog = new MainDialog();
+            File.WriteAllText(ConfXml, conf);
+            Assert.Equal("SeltaRa - GML inportazioa eta esportazioa", dialog.Text);
+            Assert.True(Control<RadioButton>("language_eu").Checked);
+            Assert.False(Control<RadioButton>("language_es").Checked);
+            Assert.Equal("X minimoa", Control<TextBox>("exFxminTextBox").Text);
+            Assert.Equal("Azpiegiturak", Control<TreeView>("exTreeView").Nodes[0].Text);
+        }
+
+        [Fact]
         public void ImportarAvisaYImportaConSusMetadatosYSuLog()
         {
             var conf = File.ReadAllText(ConfXml);

@@ -725,7 +725,8 @@ namespace SeltaRa.Presentacion {
 				try {
 					xsdInfo = new XsdInfo(confApplication.Xsd);
 					if (confApplication.Language.ToLower(CultureInfo.CurrentCulture) == "eu") {
-						language_eu.Select();
+						language_eu.Checked = true;
+						language_eu_Click(language_eu, EventArgs.Empty);
 					} // if
 
 					if (confApplication.Log == "true") {
