@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Linq;
+using Npgsql;
 using SeltaRa.DAO;
 using SeltaRa.Negocio;
 using Xunit;
@@ -54,6 +55,20 @@ namespace SeltaRa.Tests
         {
             Assert.True(new TestControl("127.0.0.1", "5433", "seltara", "seltara", "seltara").TestParams());
             Assert.False(new TestControl("127.0.0.1", "5433", "seltara", "seltara", "mala").TestParams());
+            Assert.False(new TestControl("127.0.0.1", "54a3", "seltara", "seltara", "seltara").TestParams());
+            Sql("ALTER ROLE seltara PASSWORD 'sel;ta=ra\"'");
+            try
+            {
+                Assert.True(new TestControl("127.0.0.1", "5433", "seltara", "seltara", "sel;ta=ra\"").TestParams());
+            }
+            finally
+            {
+                using (var con = new NpgsqlConnection(new NpgsqlConnectionStringBuilder("Server=127.0.0.1;Port=5433;User Id=seltara;Database=seltara") { Password = "sel;ta=ra\"" }.ConnectionString))
+                {
+                    con.Open();
+                    new NpgsqlCommand("ALTER ROLE seltara PASSWORD 'seltara'", con).ExecuteNonQuery();
+                }
+            }
         }
 
         [Fact]
@@ -61,10 +76,16 @@ namespace SeltaRa.Tests
         {
             var elementos = new[]
             {
-                Elemento("gis_farola", TiposGeometria.Punto, "F1", 526010, 4743010),
+                Elemento("gis_farola", TiposGeometria.Punto, "F1", 526010, 4743010, 526020, 4743020),
                 Elemento("gis_tuberia", TiposGeometria.Linea, "T1", 526000, 4743000, 526050, 4743020),
                 Parcela("P1", 526000),
             };
+
+            // la clave "id" es el último atributo que recorre la actualización
+            elementos[1].Attributes.Remove("idgis");
+            elementos[1].Attributes.Add("id", new ArrayList { "T1", TiposEdicion.Global });
+            elementos[1].KeyTable = "id";
+            Assert.Equal("id", elementos[1].Attributes.Keys.Cast<string>().Last());
             foreach (var elemento in elementos)
             {
                 Assert.Equal(-1, import.ExistsElement(elemento));
@@ -76,6 +97,7 @@ namespace SeltaRa.Tests
 
             Assert.Equal("Cambiado", Sql("SELECT nombre FROM gis_tuberia WHERE idgis = 'T1'"));
             Assert.Equal(1059, Sql("SELECT id_municipio FROM gis_farola WHERE idgis = 'F1'"));
+            Assert.Equal(2, Sql("SELECT st_numgeometries(\"GEOMETRY\") FROM gis_farola"));
             Assert.Equal(1, Sql("SELECT st_numinteriorrings(st_geometryn(\"GEOMETRY\", 1)) FROM gis_parcela"));
             Assert.Equal(4230, Sql("SELECT st_srid(\"GEOMETRY\") FROM gis_tuberia"));
         }
@@ -102,6 +124,10 @@ namespace SeltaRa.Tests
             Assert.Equal(File.ReadAllText(Path.Combine(Adjuntos, "plano.txt")), File.ReadAllText(fichero));
             Assert.Contains("actualizado", import.InsertAttachedFiles(parcela, "Bilbao(48020)", Adjuntos, campos, Compartida, id));
             Assert.Equal(1L, Sql("SELECT count(*) FROM documento"));
+            var otra = Parcela("P2", 526100);
+            import.Insert(otra, "Bilbao(48020)", "25830");
+            Assert.Contains("insertado", import.InsertAttachedFiles(otra, "Bilbao(48020)", Adjuntos, campos, Compartida, import.ExistsElement(otra)));
+            Assert.Equal(2L, Sql("SELECT count(*) FROM anexofeature JOIN gis_parcela ON id = id_feature"));
 
             export.ExportTable("parcela", "", new ArrayList { "idgis" }, "25830", "gis_");
             var ficheros = export.GetAttachedFiles(new ArrayList { "PARCELA", "FAROLA" }, "", new ArrayList { "DOCUMENTO" }, Compartida);

@@ -1,7 +1,9 @@
 using System;
 using System.Collections;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using SeltaRa.Logica;
 using SeltaRa.Negocio;
 using Xunit;
@@ -90,9 +92,12 @@ namespace SeltaRa.Tests
             }
         }
 
-        [Fact]
-        public void ExportGmlEscribeLoImportado()
+        [Theory]
+        [InlineData("es-ES")]
+        [InlineData("en-US")]
+        public void ExportGmlEscribeLoImportado(string cultura)
         {
+            Thread.CurrentThread.CurrentCulture = new CultureInfo(cultura);
             Importar(Gml);
             Gml leido;
             string fichero;

@@ -60,6 +60,8 @@ namespace SeltaRa.Tests
                 elemento.TypeGeometry = (TiposGeometria)tiposPorEntidad[elemento.NameEntidad];
             }
 
+            gml.Elementos[0].Atributos["NOMBRE"] = "Farola <A> & B";
+            gml.Metadatos.Descripcion = "Farolas & red <2026>";
             var fichero = Path.GetTempFileName() + ".gml";
             gml.Generar(fichero, Conf.GmlHead);
             var leido = new Gml();

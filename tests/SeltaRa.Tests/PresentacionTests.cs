@@ -42,6 +42,18 @@ namespace SeltaRa.Tests
             Assert.Equal(new[] { "Todos", "Vitoria-Gasteiz(01059)" }, Control<ComboBox>("exMunicipiosComboBox").Items.Cast<string>().Take(2));
             Assert.Equal(new[] { "gis_parcela" }, Control<ComboBox>("exFTableComboBox").Items.Cast<string>());
             Assert.True(Control<TextBox>("inAdjuntosTextBox").Enabled);
+            Sql("INSERT INTO municipios VALUES ('48', '044', 'Getxo'); INSERT INTO entidades_municipios VALUES (48044)");
+            try
+            {
+                dialog.Show();
+                Control<TabControl>("tabControl").SelectedIndex = 1;
+                Assert.Contains("Getxo(48044)", Control<ComboBox>("municipioComboBox").Items.Cast<string>());
+                Assert.Contains("Getxo(48044)", Control<ComboBox>("exMunicipiosComboBox").Items.Cast<string>());
+            }
+            finally
+            {
+                Sql("DELETE FROM municipios WHERE id_ine = '044'; DELETE FROM entidades_municipios WHERE id_municipio = 48044");
+            }
         }
 
         [Fact]
@@ -66,6 +78,27 @@ namespace SeltaRa.Tests
             Control<TextBox>("passwordTextBox").Text = "mala";
             Assert.Equal(new[] { "No se pudo conectar con la base de datos" }, Pulsar("testButton_Click"));
             Assert.Contains("<password>seltara</password>", File.ReadAllText(ConfXml));
+
+            // con la configuración ilegible al arrancar, Probar y cambiar de pestaña no rompen la ventana
+            var conf = File.ReadAllText(ConfXml);
+            File.WriteAllText(ConfXml, conf.Replace("<epsg>", "<epsg_no>").Replace("</epsg>", "</epsg_no>"));
+            try
+            {
+                Assert.Equal(new[] { "No se pudo leer la configuración (resources/conf.xml)" }, Dialogos(() => dialog = new MainDialog()));
+                var datos = new[] { "serverTextBox", "127.0.0.1", "portTextBox", "5433", "bbddTextBox", "seltara", "userTextBox", "seltara", "passwordTextBox", "seltara" };
+                for (int i = 0; i < datos.Length; i += 2)
+                {
+                    Control<TextBox>(datos[i]).Text = datos[i + 1];
+                }
+
+                Assert.Equal(new[] { "Conexión correcta" }, Pulsar("testButton_Click"));
+                dialog.Show();
+                Control<TabControl>("tabControl").SelectedIndex = 2;
+            }
+            finally
+            {
+                File.WriteAllText(ConfXml, conf);
+            }
         }
 
         [Fact]

@@ -3,6 +3,7 @@ using Npgsql;
 using System;
 using System.Collections.Generic; //List
 using System.Data; // DataSet , DataTable, etc.
+using System.Data.Common;
 using System.Globalization;
 
 namespace SeltaRa.DAO
@@ -47,11 +48,19 @@ namespace SeltaRa.DAO
             {
                 try
                 {
-                    string cadena = string.Format(CultureInfo.InvariantCulture, 
-                                                  "Server={0};Port={1};User Id={2};Password={3};Database={4};", server, port, user,password,bbdd);
-                    connection = new NpgsqlConnection(cadena);
+                    DbConnectionStringBuilder cadena = new DbConnectionStringBuilder();
+                    cadena["Server"] = server;
+                    cadena["Port"] = port;
+                    cadena["User Id"] = user;
+                    cadena["Password"] = password;
+                    cadena["Database"] = bbdd;
+                    connection = new NpgsqlConnection(cadena.ConnectionString);
                 }
                 catch (Npgsql.NpgsqlException)
+                {
+                    connection = null;
+                }
+                catch (ArgumentException)
                 {
                     connection = null;
                 }

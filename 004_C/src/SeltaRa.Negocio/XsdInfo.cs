@@ -159,13 +159,14 @@ namespace SeltaRa.Negocio
         /// <returns> coleccion de subtipos </returns>
         private Collection<SubTipo> obtenerSubtipos(XPathNavigator entDef, string campoSubtipo, Entidad entidad)
         {
-            String strDominioSubtipo = entDef.SelectSingleNode("xs:complexContent/xs:extension/xs:sequence/xs:element[@name='" + campoSubtipo + "']", xmlNSM).GetAttribute("type", "");
-            if (strDominioSubtipo == null)
+            XPathNavigator elementoSubtipo = entDef.SelectSingleNode("xs:complexContent/xs:extension/xs:sequence/xs:element[@name='" + campoSubtipo + "']", xmlNSM);
+            String strDominioSubtipo = elementoSubtipo == null ? null : elementoSubtipo.GetAttribute("type", "");
+            if (string.IsNullOrEmpty(strDominioSubtipo))
             {
                 throw new ExcepcionGml("NoSePuedenDeterminarLosValoresDeLosSubtiposDeLaEntidad -> " + entDef.GetAttribute("name", ""));
             }
             strDominioSubtipo = strDominioSubtipo.Replace("app:", "");
-            if (!Dominios.Contains(strDominioSubtipo))
+            if (Dominios == null || !Dominios.Contains(strDominioSubtipo))
             {
                 throw new ExcepcionGml("NoSeEncuentraElDominioDeLaEntidad -> " + strDominioSubtipo + " -> " + entDef.GetAttribute("name", ""));
             }

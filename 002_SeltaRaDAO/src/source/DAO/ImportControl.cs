@@ -155,6 +155,7 @@ namespace SeltaRa.DAO
                 {
                     NpgsqlConnection cliente = Connection;
                     NpgsqlCommand comm;
+                    FileStream fs = null;
 
                     if (cliente != null)
                     {
@@ -167,7 +168,7 @@ namespace SeltaRa.DAO
                             {
                                 // Nos aseguramos que existe el elemento en la tabla y lo actualizamos
                                 string file = valor;
-                                FileStream fs = new FileStream(Path.Combine(path, file), FileMode.Open, FileAccess.Read);
+                                fs = new FileStream(Path.Combine(path, file), FileMode.Open, FileAccess.Read);
 
                                 BinaryReader r = new BinaryReader(new BufferedStream(fs));
                                 byte[] binario = r.ReadBytes((int)fs.Length);
@@ -191,7 +192,7 @@ namespace SeltaRa.DAO
                                 int layerId = (int)reader[0];
                                 reader.Dispose();
 
-                                comm = new NpgsqlCommand("SELECT * FROM anexofeature INNER JOIN documento ON anexofeature.id_documento = documento.id_documento WHERE documento.nombre = :nombre AND id_layer = " + layerId, cliente);
+                                comm = new NpgsqlCommand("SELECT * FROM anexofeature INNER JOIN documento ON anexofeature.id_documento = documento.id_documento WHERE documento.nombre = :nombre AND id_layer = " + layerId + " AND id_feature = " + idLocalGis, cliente);
                                 NpgsqlParameter pnombre = new NpgsqlParameter(":nombre", NpgsqlDbType.Varchar);
                                 pnombre.Value = valor;
                                 comm.Parameters.Add(pnombre);
@@ -229,6 +230,11 @@ namespace SeltaRa.DAO
                         }
                         finally
                         {
+                            if (fs != null)
+                            {
+                                fs.Close();
+                            }
+
                             cliente.Close();
                         }
                     }
@@ -264,7 +270,8 @@ namespace SeltaRa.DAO
             ptip.Value = -1;
             ptam.Value = fs.Length;
 
-            if (fileFullName.Contains(".gif") || fileFullName.Contains(".png") || fileFullName.Contains(".bmp") || fileFullName.Contains(".jpg"))
+            string nombre = fileFullName.ToLower(CultureInfo.InvariantCulture);
+            if (nombre.Contains(".gif") || nombre.Contains(".png") || nombre.Contains(".bmp") || nombre.Contains(".jpg"))
             {
                 idt.Value = 'I';
                 pthumb.Value = binario;
@@ -349,7 +356,8 @@ namespace SeltaRa.DAO
             NpgsqlParameter pname = new NpgsqlParameter(":name", NpgsqlDbType.Varchar);
             NpgsqlParameter ptype = new NpgsqlParameter(":idt", NpgsqlDbType.Char);
 
-            if (fileName.Contains(".gif") || fileName.Contains(".png") || fileName.Contains(".bmp") || fileName.Contains(".jpg"))
+            string nombre = fileName.ToLower(CultureInfo.InvariantCulture);
+            if (nombre.Contains(".gif") || nombre.Contains(".png") || nombre.Contains(".bmp") || nombre.Contains(".jpg"))
             {
                 pthumb.Value = binario;
                 ptype.Value = 'I';
@@ -541,6 +549,10 @@ namespace SeltaRa.DAO
                 if (!key.ToLower(CultureInfo.CurrentCulture).Equals("id"))
                 {
                     string column = QuoteIdentifier(key);
+                    if (n > 0)
+                    {
+                        resultado += " ,";
+                    }
 
                     // Si el atributo es de tipo global
                     if ((TiposEdicion)values[1] == TiposEdicion.Global)
@@ -581,15 +593,6 @@ namespace SeltaRa.DAO
                         resultado = null;
                     }
 
-                    n++;
-
-                    if (n < patterns.Count)
-                    {
-                        resultado += " ,";
-                    }
-                }
-                else
-                {
                     n++;
                 }
             }
@@ -720,6 +723,12 @@ namespace SeltaRa.DAO
                     string y = c.CoordY.ToString(CultureInfo.InvariantCulture).Replace(",", ".");
                     string z = c.CoordZ.ToString(CultureInfo.InvariantCulture).Replace(",", ".");
                     values = values + x + " " + y + " " + z;
+                    i++;
+
+                    if (i < coords.Count)
+                    {
+                        values = values + ", ";
+                    }
                 }
 
                 values = values + ")'),4230)";

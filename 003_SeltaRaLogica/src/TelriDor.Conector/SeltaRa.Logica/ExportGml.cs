@@ -286,12 +286,14 @@ namespace SeltaRa.Logica
                     {
                         this.LaunchEvent(i, nameList.Count - 1, null, "Exportando adjunto " + nameList[i]);
                         byte[] file = (byte[])fileList[i];
-                        FileStream fileStream = new FileStream(Path.Combine(dirAdjuntos, (string)nameList[i]), FileMode.Create, FileAccess.Write);
-                        BinaryWriter mgrWriter = new BinaryWriter(new BufferedStream(fileStream));
-                        mgrWriter.Write(file);
-                        mgrWriter.Flush();
-                        fileStream.Close();
-                        mgrWriter.Close();
+                        using (FileStream fileStream = new FileStream(Path.Combine(dirAdjuntos, (string)nameList[i]), FileMode.Create, FileAccess.Write))
+                        {
+                            BinaryWriter mgrWriter = new BinaryWriter(new BufferedStream(fileStream));
+                            mgrWriter.Write(file);
+                            mgrWriter.Flush();
+                            fileStream.Close();
+                            mgrWriter.Close();
+                        }
                     }
                 }
             }
@@ -346,7 +348,7 @@ namespace SeltaRa.Logica
                             exportador.Srid = srid;
                         }
                     }
-                    catch (IndexOutOfRangeException)
+                    catch (ArgumentOutOfRangeException)
                     {
                     }
 
@@ -359,10 +361,10 @@ namespace SeltaRa.Logica
                     string z = "0";
                     if (points.Length > 2)
                     {
-                        z = points[2].Replace('.', ',');
+                        z = points[2];
                     }
 
-                    coordenadas.Add(new Coordenada(Double.Parse(points[0].Replace('.', ','), CultureInfo.CurrentCulture), Double.Parse(points[1].Replace('.', ','), CultureInfo.CurrentCulture), Double.Parse(z, CultureInfo.CurrentCulture)));
+                    coordenadas.Add(new Coordenada(Double.Parse(points[0], CultureInfo.InvariantCulture), Double.Parse(points[1], CultureInfo.InvariantCulture), Double.Parse(z, CultureInfo.InvariantCulture)));
                     foreach (Coordenada coordenada in coordenadas)
                     {
                         elem.Coordenadas.Add(coordenada);
@@ -383,7 +385,7 @@ namespace SeltaRa.Logica
                             exportador.Srid = srid;
                         }
                     }
-                    catch (IndexOutOfRangeException)
+                    catch (ArgumentOutOfRangeException)
                     {
                     }
 
@@ -398,10 +400,10 @@ namespace SeltaRa.Logica
                         string z = "0";
                         if (points.Length > 2)
                         {
-                            z = points[2].Replace('.', ',');
+                            z = points[2];
                         }
 
-                        coordenadas.Add(new Coordenada(Double.Parse(points[0].Replace('.', ','), CultureInfo.CurrentCulture), Double.Parse(points[1].Replace('.', ','), CultureInfo.CurrentCulture), Double.Parse(z, CultureInfo.CurrentCulture)));
+                        coordenadas.Add(new Coordenada(Double.Parse(points[0], CultureInfo.InvariantCulture), Double.Parse(points[1], CultureInfo.InvariantCulture), Double.Parse(z, CultureInfo.InvariantCulture)));
                     }
 
                     foreach (Coordenada coordenada in coordenadas)
@@ -424,7 +426,7 @@ namespace SeltaRa.Logica
                             exportador.Srid = srid;
                         }
                     }
-                    catch (IndexOutOfRangeException)
+                    catch (ArgumentOutOfRangeException)
                     {
                     }
 
@@ -439,10 +441,10 @@ namespace SeltaRa.Logica
                         string z = "0";
                         if (points.Length > 2)
                         {
-                            z = points[2].Replace('.', ',');
+                            z = points[2];
                         }
 
-                        coordenadas.Add(new Coordenada(Double.Parse(points[0].Replace('.', ','), CultureInfo.CurrentCulture), Double.Parse(points[1].Replace('.', ','), CultureInfo.CurrentCulture), Double.Parse(z, CultureInfo.CurrentCulture)));
+                        coordenadas.Add(new Coordenada(Double.Parse(points[0], CultureInfo.InvariantCulture), Double.Parse(points[1], CultureInfo.InvariantCulture), Double.Parse(z, CultureInfo.InvariantCulture)));
                     }
 
                     foreach (Coordenada coordenada in coordenadas)
@@ -466,10 +468,10 @@ namespace SeltaRa.Logica
                             string z = "0";
                             if (points.Length > 2)
                             {
-                                z = points[2].Replace('.', ',');
+                                z = points[2];
                             }
 
-                            coordenadas.Add(new Coordenada(Double.Parse(points[0].Replace('.', ','), CultureInfo.CurrentCulture), Double.Parse(points[1].Replace('.', ','), CultureInfo.CurrentCulture), Double.Parse(z, CultureInfo.CurrentCulture)));
+                            coordenadas.Add(new Coordenada(Double.Parse(points[0], CultureInfo.InvariantCulture), Double.Parse(points[1], CultureInfo.InvariantCulture), Double.Parse(z, CultureInfo.InvariantCulture)));
                         }
 
                         foreach (Coordenada coordenada in coordenadas)

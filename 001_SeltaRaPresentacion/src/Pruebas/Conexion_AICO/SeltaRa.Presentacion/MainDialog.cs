@@ -218,7 +218,7 @@ namespace SeltaRa.Presentacion {
 			resources.ApplyResources(this.tabControl, "tabControl");
 			this.tabControl.Name = "tabControl";
 			this.tabControl.SelectedIndex = 0;
-			this.tabControl.TabIndexChanged += new System.EventHandler(this.tabControl_TabIndexChanged);
+			this.tabControl.SelectedIndexChanged += new System.EventHandler(this.tabControl_TabIndexChanged);
 			// 
 			// configPage
 			// 
@@ -848,6 +848,7 @@ namespace SeltaRa.Presentacion {
 			AcercaDeDialog AcercaDeDialog = new AcercaDeDialog();
 
 			AcercaDeDialog.ShowDialog();
+			AcercaDeDialog.Dispose();
 		} //  AcercaDeButton_Click
 
 		///<summary>
@@ -887,8 +888,10 @@ namespace SeltaRa.Presentacion {
 					confApplication.Password = passwordTextBox.Text;
 					confApplication.SaveData();
 				} // if
-				init_exportPanel();
-				init_importPanel();
+				if (allOk){
+					init_exportPanel();
+					init_importPanel();
+				} // if
 			} else {
 				MessageBox.Show(Resources.ResourceManager.GetString("conectionFailed", Thread.CurrentThread.CurrentCulture), Resources.ResourceManager.GetString("warn", Thread.CurrentThread.CurrentCulture), MessageBoxButtons.OK, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1, 0);
 			} // if
@@ -936,7 +939,7 @@ namespace SeltaRa.Presentacion {
 		  		MessageBox.Show(Resources.ResourceManager.GetString("fileGmlNotExist", Thread.CurrentThread.CurrentCulture), Resources.ResourceManager.GetString("warn", Thread.CurrentThread.CurrentCulture), MessageBoxButtons.OK, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1, 0);
 		  		return;
 		  	}
-		  	if (! file.EndsWith(".gml", StringComparison.CurrentCulture)){
+		  	if (! file.EndsWith(".gml", StringComparison.OrdinalIgnoreCase)){
 		  		MessageBox.Show(Resources.ResourceManager.GetString("fileGmlAssert", Thread.CurrentThread.CurrentCulture), Resources.ResourceManager.GetString("warn", Thread.CurrentThread.CurrentCulture), MessageBoxButtons.OK, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1, 0);
 		  		return;
 		  	}
@@ -985,8 +988,10 @@ namespace SeltaRa.Presentacion {
 		///Evento de cambio de pestaña.
 		///<summary>
 		private void tabControl_TabIndexChanged(object sender, EventArgs e) {
-			init_exportPanel();
-			init_importPanel();
+			if (allOk){
+				init_exportPanel();
+				init_importPanel();
+			} // if
 		} // tabControl_TabIndexChanged
 		
 		///<summary>
@@ -1283,6 +1288,7 @@ namespace SeltaRa.Presentacion {
 							expGml.ExportTables(selectedTables, filter, this.saveGmlDialog.FileName, this.exAdjuntosCheckBox.Checked);
 						} // if
 					} // if
+					metaDialog.Dispose();
 				} else {
 					MessageBox.Show(Resources.ResourceManager.GetString("exError1", Thread.CurrentThread.CurrentCulture), Resources.ResourceManager.GetString("warn", Thread.CurrentThread.CurrentCulture), MessageBoxButtons.OK, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1, 0);
 				} // if

@@ -5,6 +5,7 @@ using System.Xml;
 using System.Xml.XPath;
 using System.Collections;
 using System.Globalization;
+using System.Security;
 using System.Threading;
 using SeltaRa.Negocio.Properties;
 
@@ -131,7 +132,7 @@ namespace SeltaRa.Negocio
                 }
                 else
                 {
-                    fOut.WriteLine("\t\t<app:" + atributo.Key + ">" + Convert.ToString(atributo.Value, CultureInfo.InvariantCulture) + "</app:" + atributo.Key + ">");
+                    fOut.WriteLine("\t\t<app:" + atributo.Key + ">" + SecurityElement.Escape(Convert.ToString(atributo.Value, CultureInfo.InvariantCulture)) + "</app:" + atributo.Key + ">");
                 }
             }
         }
@@ -166,11 +167,11 @@ namespace SeltaRa.Negocio
         {
             fOut.WriteLine("<gml:metaDataProperty>");
             fOut.WriteLine("\t<app:cabecera>");
-            fOut.WriteLine("\t\t<app:expediente>" + (Metadatos.Expediente == null ? "" : Metadatos.Expediente) + "</app:expediente>");
-            fOut.WriteLine("\t\t<app:fecha>" + (Metadatos.Fecha == null ? "" : Metadatos.Fecha) + "</app:fecha>");
-            fOut.WriteLine("\t\t<app:proveedor>" + (Metadatos.Proveedor == null ? "" : Metadatos.Proveedor) + "</app:proveedor>");
-            fOut.WriteLine("\t\t<app:titulo>" + (Metadatos.Titulo == null ? "" : Metadatos.Titulo) + "</app:titulo>");
-            fOut.WriteLine("\t\t<app:descripcion>" + (Metadatos.Descripcion == null ? "" : Metadatos.Descripcion) + "</app:descripcion>");
+            fOut.WriteLine("\t\t<app:expediente>" + SecurityElement.Escape(Metadatos.Expediente == null ? "" : Metadatos.Expediente) + "</app:expediente>");
+            fOut.WriteLine("\t\t<app:fecha>" + SecurityElement.Escape(Metadatos.Fecha == null ? "" : Metadatos.Fecha) + "</app:fecha>");
+            fOut.WriteLine("\t\t<app:proveedor>" + SecurityElement.Escape(Metadatos.Proveedor == null ? "" : Metadatos.Proveedor) + "</app:proveedor>");
+            fOut.WriteLine("\t\t<app:titulo>" + SecurityElement.Escape(Metadatos.Titulo == null ? "" : Metadatos.Titulo) + "</app:titulo>");
+            fOut.WriteLine("\t\t<app:descripcion>" + SecurityElement.Escape(Metadatos.Descripcion == null ? "" : Metadatos.Descripcion) + "</app:descripcion>");
             fOut.WriteLine("\t</app:cabecera>");
             fOut.WriteLine("</gml:metaDataProperty>");
         }
@@ -205,9 +206,10 @@ namespace SeltaRa.Negocio
             {
                 return;
             }
-            StreamWriter fOut = new StreamWriter(fichero);
-            generarFeatureCollection(fOut, gmlHead);
-            fOut.Close();
+            using (StreamWriter fOut = new StreamWriter(fichero))
+            {
+                generarFeatureCollection(fOut, gmlHead);
+            }
         }
 
         private void leerSrs()
