@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic; //List
 using System.Data; // DataSet , DataTable, etc.
 using System.Data.Common;
-using System.Globalization;
 
 namespace SeltaRa.DAO
 { 
