@@ -1,7 +1,7 @@
 #!/usr/bin/env bash
 # Arranca (start, por defecto) o para (stop) el PostgreSQL/PostGIS de SeltaRa en 127.0.0.1:5433,
 # con sus datos en .pgdata/. La primera vez crea la base de datos seltara (usuario y clave seltara)
-# desde 002_SeltaRaDAO/src/SeltaRa.DAO/resources/seltara.sql.
+# desde SeltaRa.DAO/resources/seltara.sql.
 set -e
 cd "$(dirname "$0")"
 data="$PWD/.pgdata"
@@ -19,7 +19,7 @@ case "${1:-start}" in
     if [ -n "${nuevo:-}" ]; then
       pg "$bin/psql -h /tmp -p 5433 -q -c \"CREATE ROLE seltara LOGIN PASSWORD 'seltara'\" -c 'CREATE DATABASE seltara OWNER seltara'"
       pg "$bin/psql -h /tmp -p 5433 -q -d seltara -c 'CREATE EXTENSION postgis'"
-      pg "$bin/psql -h /tmp -p 5433 -q -v ON_ERROR_STOP=1 -U seltara -d seltara -f -" < 002_SeltaRaDAO/src/SeltaRa.DAO/resources/seltara.sql
+      pg "$bin/psql -h /tmp -p 5433 -q -v ON_ERROR_STOP=1 -U seltara -d seltara -f -" < SeltaRa.DAO/resources/seltara.sql
     fi
     echo "PostgreSQL de SeltaRa en 127.0.0.1:5433"
     ;;
