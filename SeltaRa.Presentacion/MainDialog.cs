@@ -218,7 +218,7 @@ namespace SeltaRa.Presentacion {
 			resources.ApplyResources(this.tabControl, "tabControl");
 			this.tabControl.Name = "tabControl";
 			this.tabControl.SelectedIndex = 0;
-			this.tabControl.SelectedIndexChanged += new System.EventHandler(this.tabControl_TabIndexChanged);
+			this.tabControl.SelectedIndexChanged += new System.EventHandler(this.tabControl_SelectedIndexChanged);
 			// 
 			// configPage
 			// 
@@ -987,12 +987,12 @@ namespace SeltaRa.Presentacion {
 		///<summary>
 		///Evento de cambio de pestaña.
 		///<summary>
-		private void tabControl_TabIndexChanged(object sender, EventArgs e) {
+		private void tabControl_SelectedIndexChanged(object sender, EventArgs e) {
 			if (allOk){
 				init_exportPanel();
 				init_importPanel();
 			} // if
-		} // tabControl_TabIndexChanged
+		} // tabControl_SelectedIndexChanged
 		
 		///<summary>
 		///Método auxiliar para inicializar los elementos de la parte de exportación.
