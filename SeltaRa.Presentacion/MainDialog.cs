@@ -40,7 +40,7 @@ namespace SeltaRa.Presentacion {
 		private TextBox portTextBox;
 		private Label serverLabel;
 		private Label passwordLabel;
-		private Button testLabel;
+		private Button testButton;
 		private TextBox inGmlTextBox;
 		private Label inGmlLabel;
 		private Button openGmlButton;
@@ -115,7 +115,7 @@ namespace SeltaRa.Presentacion {
 			this.AcercaDeButton = new System.Windows.Forms.Button();
 			this.tabControl = new System.Windows.Forms.TabControl();
 			this.configPage = new System.Windows.Forms.TabPage();
-			this.testLabel = new System.Windows.Forms.Button();
+			this.testButton = new System.Windows.Forms.Button();
 			this.passwordLabel = new System.Windows.Forms.Label();
 			this.passwordTextBox = new System.Windows.Forms.TextBox();
 			this.userLabel = new System.Windows.Forms.Label();
@@ -223,7 +223,7 @@ namespace SeltaRa.Presentacion {
 			// configPage
 			// 
 			this.configPage.BorderStyle = System.Windows.Forms.BorderStyle.Fixed3D;
-			this.configPage.Controls.Add(this.testLabel);
+			this.configPage.Controls.Add(this.testButton);
 			this.configPage.Controls.Add(this.passwordLabel);
 			this.configPage.Controls.Add(this.passwordTextBox);
 			this.configPage.Controls.Add(this.userLabel);
@@ -238,12 +238,12 @@ namespace SeltaRa.Presentacion {
 			this.configPage.Name = "configPage";
 			this.configPage.UseVisualStyleBackColor = true;
 			// 
-			// testLabel
+			// testButton
 			// 
-			resources.ApplyResources(this.testLabel, "testLabel");
-			this.testLabel.Name = "testLabel";
-			this.testLabel.UseVisualStyleBackColor = true;
-			this.testLabel.Click += new System.EventHandler(this.testButton_Click);
+			resources.ApplyResources(this.testButton, "testButton");
+			this.testButton.Name = "testButton";
+			this.testButton.UseVisualStyleBackColor = true;
+			this.testButton.Click += new System.EventHandler(this.testButton_Click);
 			// 
 			// passwordLabel
 			// 
@@ -752,7 +752,7 @@ namespace SeltaRa.Presentacion {
 				} catch (ExcepcionGml){
 					MessageBox.Show(Resources.ResourceManager.GetString("xsdError", Thread.CurrentThread.CurrentCulture), Resources.ResourceManager.GetString("warn", Thread.CurrentThread.CurrentCulture), MessageBoxButtons.OK, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1, 0);
 					importGmlButton.Enabled = false;
-					testLabel.Enabled = false;
+					testButton.Enabled = false;
 					exportarButton.Enabled = false;
 				} // try
 			} catch (IOException ex){
@@ -809,7 +809,7 @@ namespace SeltaRa.Presentacion {
 			bbddLabel.Text = Resources.ResourceManager.GetString("bbddLabel", Thread.CurrentThread.CurrentCulture);
 			userLabel.Text = Resources.ResourceManager.GetString("userLabel", Thread.CurrentThread.CurrentCulture);
 			passwordLabel.Text = Resources.ResourceManager.GetString("passwordLabel", Thread.CurrentThread.CurrentCulture);
-			testLabel.Text = Resources.ResourceManager.GetString("testLabel", Thread.CurrentThread.CurrentCulture);
+			testButton.Text = Resources.ResourceManager.GetString("testButton", Thread.CurrentThread.CurrentCulture);
 
 			inGmlLabel.Text = Resources.ResourceManager.GetString("inGmlLabel", Thread.CurrentThread.CurrentCulture) + " (EPSG " + confApplication.Epsg + "):";
 			importGmlButton.Text = Resources.ResourceManager.GetString("importGmlButton", Thread.CurrentThread.CurrentCulture);
