@@ -1,4 +1,3 @@
-using SeltaRa.Negocio;
 using Npgsql;
 using System;
 using System.Collections.Generic; //List
@@ -29,9 +28,6 @@ namespace SeltaRa.DAO
             this.bbdd = bbdd;
             this.user = user;
             this.password = password;
-            Elemento e = new Elemento();
-            e.ToString();
-
         }
         #endregion
 

@@ -162,13 +162,11 @@ namespace SeltaRa.DAO
                         try
                         {
                             string table = elem.NameTable;
-                            string valorKey = (string)((ArrayList)elem.Attributes[elem.KeyTable])[0];
 
                             if (ContainsAttached(valor, path))
                             {
                                 // Nos aseguramos que existe el elemento en la tabla y lo actualizamos
-                                string file = valor;
-                                fs = new FileStream(Path.Combine(path, file), FileMode.Open, FileAccess.Read);
+                                fs = new FileStream(Path.Combine(path, valor), FileMode.Open, FileAccess.Read);
 
                                 BinaryReader r = new BinaryReader(new BufferedStream(fs));
                                 byte[] binario = r.ReadBytes((int)fs.Length);
@@ -215,7 +213,7 @@ namespace SeltaRa.DAO
                                 {
                                     // Inserto el documento en la BBDD.
                                     reader.Dispose();
-                                    InsertAttachedFile(cliente, town, valor, fs, binario, file, layerId, idLocalGis, shareFolder);
+                                    InsertAttachedFile(cliente, town, valor, fs, binario, valor, layerId, idLocalGis, shareFolder);
                                     result = result + "    " + Resources.ResourceManager.GetString("inserted", Thread.CurrentThread.CurrentCulture) + valor;
                                     result += Environment.NewLine;
                                 }
@@ -308,7 +306,6 @@ namespace SeltaRa.DAO
             string destFolder = string.Empty;
             if (!Directory.Exists(Path.Combine(shareFolder, string.Format(CultureInfo.InvariantCulture, "{0:yyyyMM}", day))))
             {
-                destFolder = string.Empty;
                 FileInfo f = new FileInfo(Path.Combine(shareFolder, string.Format(CultureInfo.InvariantCulture, "{0:yyyyMM}", day)));
                 string d = f.DirectoryName;
                 destFolder = System.IO.Path.Combine(d, string.Format(CultureInfo.InvariantCulture, "{0:yyyyMM}", day));
@@ -408,8 +405,7 @@ namespace SeltaRa.DAO
             {
                 foreach (FileInfo obj in myDirectory.GetFiles())
                 {
-                    string n = obj.Name;
-                    if (imgEsq.Equals(n))
+                    if (imgEsq.Equals(obj.Name))
                     {
                         return true;
                     }

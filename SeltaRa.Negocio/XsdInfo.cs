@@ -62,7 +62,6 @@ namespace SeltaRa.Negocio
             {
                 Idiomas.Add(new Idioma(nodosIdioma.Current.GetAttribute("codigo", ""), nodosIdioma.Current.GetAttribute("nombre", "")));
             }
-            xmlDoc.SelectSingleNode("/xs:schema/xs:annotation[@id='idiomas']/xs:appinfo/idioma[@default='true']", xmlNSM);
         }
 
         /// <summary>
