@@ -1407,7 +1407,7 @@ namespace SeltaRa.Presentacion {
 		///<summary>
 		private static Char limitTextInput(char KeyChar, String valores){
 			if ( (valores.Contains(Convert.ToString(KeyChar, CultureInfo.CurrentCulture)) ) |
-				Convert.ToInt32(KeyChar, CultureInfo.CurrentCulture) == 8 )
+				Convert.ToInt32(KeyChar, CultureInfo.CurrentCulture) == (int)Keys.Back )
 				return KeyChar;
 			else 
 				return Convert.ToChar(0);
